@@ -105,7 +105,10 @@ namespace GUI
                 else
                 {
                     if (view.CanAddNewItem)
+                    {
                         view.AddNewItem(pf.profile);
+                        view.CommitNew();
+                    }
                 }
             }
         }

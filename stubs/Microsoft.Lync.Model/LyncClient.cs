@@ -5,7 +5,7 @@ using System;
 using System.Threading;
 
 namespace Microsoft.Lync.Model {
-  public enum ClientState { SigningIn, SignedIn, SigningOut, SignedOut }
+  public enum ClientState { Initializing, SigningIn, SignedIn, SigningOut, SignedOut }
   public enum LyncClientConfigurationMode { Automatic, Manual }
   public class Contact {
     public string Uri { get; internal set; }
@@ -26,7 +26,8 @@ namespace Microsoft.Lync.Model {
     }
     public Self Self { get; } = new Self();
     public SignInConfiguration SignInConfiguration { get; } = new SignInConfiguration();
-    public ClientState State { get; private set; } = ClientState.SignedOut;
+    // A test may set it, to stand for a client that is still starting.
+    public ClientState State { get; set; } = ClientState.SignedOut;
     public IAsyncResult BeginSignIn(string userUri, string domainAndUsername, string password, AsyncCallback callback, object state) {
       State = ClientState.SigningIn;
       return Run(delegate {

@@ -80,9 +80,10 @@ namespace ProfileManager {
                   }), null);
               break;
             }
+            retries++;
           } catch (Exception) {
             LaunchClient();
-            _lyncClient = LyncClient.GetClient(false);
+            GetLyncCLient();
             retries++;
           }
         }
@@ -102,8 +103,9 @@ namespace ProfileManager {
         proc.Start();
       } catch (Exception ex) {
         MessageBox.Show("Exception in " + ex.TargetSite.Name + Environment.NewLine + ex.StackTrace);
+        return;
       }
-      while (int.Parse(Registry.CurrentUser.OpenSubKey("Software").OpenSubKey("IM Providers").OpenSubKey("Communicator").GetValue("UpAndRunning", 0).ToString()) != 2)
+      while (int.Parse(Registry.CurrentUser.OpenSubKey("Software").OpenSubKey("IM Providers")?.OpenSubKey("Communicator")?.GetValue("UpAndRunning", 0).ToString() ?? "0") != 2)
         Thread.Sleep(500);
     }
     private void SignOutCallback(IAsyncResult ar) {

@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Microsoft.Lync.Model;
 using ProfileManager;
@@ -38,6 +39,20 @@ namespace Common.Tests {
       Assert.Equal("User is signed in: bob@fabrikam.com", CloseMessageBox());
       Assert.Equal(LyncClientConfigurationMode.Automatic, client.SignInConfiguration.Mode);
       Assert.Equal("bob@fabrikam.com", new LyncUtils().GetCurrentLyncInfo().SipURI);
+    }
+
+    [Fact]
+    public void SwitchGivesUpAfterThreeTries() {
+      client.State = ClientState.Initializing;
+      Assert.True(Task.Run(() => new LyncUtils().LoginLync(new LyncProfile())).Wait(10000));
+      client.State = ClientState.SignedOut;
+
+      // A password that doesn't decrypt fails the sign-in; the client can't be restarted, as no PathToClient is set here.
+      Task switching = Task.Run(() => new LyncUtils().LoginLync(new LyncProfile("carol@contoso.com", "carol", "secret", "Bad", "", "")));
+      for (int i = 0; i < 3; i++)
+        Assert.StartsWith("Exception in ", CloseMessageBox());
+      Assert.True(switching.Wait(10000));
+      Assert.Equal(ClientState.SignedOut, client.State);
     }
 
     // Waits for the message box that LoginLync's callback shows, closes it and gives its text.

@@ -55,7 +55,7 @@ namespace Common.Tests {
       Assert.Equal(ClientState.SignedOut, client.State);
     }
 
-    // Waits for the message box that LoginLync's callback shows, closes it and gives its text.
+    // Waits for a message box that LoginLync shows, closes it and gives its text.
     private static string CloseMessageBox() {
       for (int i = 0; i < 100; i++) {
         foreach (Form form in Application.OpenForms) {

@@ -19,7 +19,7 @@ namespace ProfileManager {
     private LyncClient _lyncClient;
     private const int LyncTimeout = 5000;
     private const string Unavailable = "Unavailable";
-    private bool GetLyncCLient() {
+    private bool GetLyncClient() {
       try {
         _lyncClient = LyncClient.GetClient(false);
         return true;
@@ -29,7 +29,7 @@ namespace ProfileManager {
       }
     }
     public LyncProfileLib.LyncProfile GetCurrentLyncInfo() {
-      bool lyncOk = GetLyncCLient();
+      bool lyncOk = GetLyncClient();
       LyncProfileLib.LyncProfile ret = new LyncProfileLib.LyncProfile();
       if (lyncOk) {
         ret.SipURI = _lyncClient.Self.Contact != null ? _lyncClient.Self.Contact.Uri.Replace("sip:", string.Empty) : Unavailable;
@@ -47,8 +47,7 @@ namespace ProfileManager {
     public void LoginLync(LyncProfileLib.LyncProfile profile) {
       int retries = 0;
       IntPtr ptrWind;
-      AsyncCallback callBack = null;
-      if (GetLyncCLient()) {
+      if (GetLyncClient()) {
         while (retries < 3) {     //wrapped in a try/catch for strange errors at times.  
           try {
             if (!string.IsNullOrEmpty(profile.InternalServer)) {
@@ -70,20 +69,20 @@ namespace ProfileManager {
             }
             if (_lyncClient.State == ClientState.SigningOut || _lyncClient.State == ClientState.SignedOut) {
               _lyncClient.BeginSignIn(profile.SipURI, profile.LoginName, Encryptor.Decrypt(profile.Password),
-                  callBack ?? (callBack = delegate (IAsyncResult ar) {
+                  delegate (IAsyncResult ar) {
                     try {
                       _lyncClient.EndSignIn(ar);
                       MessageBox.Show("User is signed in: " + profile.LoginName);
                     } catch (Exception ex) {
                       MessageBox.Show("exception on endsignin: " + ex.Message);
                     }
-                  }), null);
+                  }, null);
               break;
             }
             retries++;
           } catch (Exception) {
             LaunchClient();
-            GetLyncCLient();
+            GetLyncClient();
             retries++;
           }
         }

@@ -24,8 +24,8 @@ namespace ProfileManager {
         LoginName = loginName;
         Password = password;
         Description = description;
-        InternalServer = internalServer; ;
-        ExternalServer = externalServer; ;
+        InternalServer = internalServer;
+        ExternalServer = externalServer;
       }
       public LyncProfile() {}
     }

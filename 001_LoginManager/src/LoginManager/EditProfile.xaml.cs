@@ -65,7 +65,6 @@ namespace GUI
 
         private bool Validate()
         {
-            bool ret = true;
             if (string.IsNullOrWhiteSpace(txtSIPURI.Text) || txtSIPURI.Text == "Unavailable")
                 return false;
             if (string.IsNullOrWhiteSpace(txtLoginName.Text))
@@ -79,7 +78,7 @@ namespace GUI
             if (string.IsNullOrWhiteSpace(txtExternalServer.Text))
                 return false;
     
-            return ret;
+            return true;
         }
     }
 }

@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using ProfileManager;
 using LyncProfile = ProfileManager.LyncProfileLib.LyncProfile;
-using System.Collections;
 
 namespace GUI
 {
@@ -23,7 +22,7 @@ namespace GUI
         public MainWindow()
         {
             InitializeComponent();
-            lvProfiles.ItemsSource = ProfileManager.LyncProfileLib.LoadProfiles() as IEnumerable;
+            lvProfiles.ItemsSource = ProfileManager.LyncProfileLib.LoadProfiles();
             CurrentLyncInfo();
         }
 
